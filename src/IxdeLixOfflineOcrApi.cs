@@ -123,14 +123,16 @@ namespace LanlaZa
             try
             {
                 PaddleConfig.Defaults.EnableGLog = EnableGLog;
+                PaddleConfig.Defaults.UseMkldnn = useMkldnn;
+                PaddleConfig.Defaults.CpuMathThreadCount = cpuMathThreadCount;
+                PaddleConfig.Defaults.UseGpu = useGpu;
+                PaddleOcrAll old = all;
                 all = new PaddleOcrAll(GetModel(modelType))
                 {
                     AllowRotateDetection = allowRotateDetection,//允许识别有角度的文字
                     Enable180Classification = enable180Classification,//允许识别旋转角度大于90度的文字
                 };
-                PaddleConfig.Defaults.UseMkldnn = useMkldnn;
-                PaddleConfig.Defaults.CpuMathThreadCount = cpuMathThreadCount;
-                PaddleConfig.Defaults.UseGpu = useGpu;
+                old?.Dispose();
                 all.Detector.MaxSize = maxSize;
 
                 Initializationed = true;
@@ -185,23 +187,28 @@ namespace LanlaZa
                 }
 
                 src = BitmapConverter.ToMat(bit); //第三方函数
+                bit.Dispose();
             }
 
             if (src.Empty()) //如果图片数据为空
             {
+                src.Dispose();
                 return ApiResponse.BuildFaildResponse(-1, null, "图片数据为空！请检查图片数据");
             }
 
             if (IsAddWhiteEdge)
             {
                 //添加白色边框
+                Mat old = src;
                 src = MatUtils.AddWhiteEdge(src);
+                old.Dispose();
             }
 
 
             var startTime = DateTime.Now;
             var results = all.Run(src);
             var endTime = DateTime.Now;
+            src.Dispose();
             List<OcrResult> value = new List<OcrResult>();
             foreach (PaddleOcrResultRegion region in results.Regions)
             {
@@ -295,7 +302,6 @@ namespace LanlaZa
                 //判断数据格式，若不是jpeg格式，需要转变为jpeg格式
                 MemoryStream ms2 = new MemoryStream(arr);
                 Bitmap bmp2 = new Bitmap(ms2);
-                ms2.Close();
                 // jepg,bmp,png,tiff,gif,icon,emf,exif,memoryBMP,wmf
                 if (bmp2.RawFormat.Guid != System.Drawing.Imaging.ImageFormat.Jpeg.Guid)
                 {
@@ -304,7 +310,10 @@ namespace LanlaZa
                         try
                         {
                             bmp2.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-                            Bitmap bmp = new Bitmap(ms);
+                            bmp2.Dispose();
+                            ms2.Close();
+                            //Bitmap要求其流在它存在期间保持打开
+                            Bitmap bmp = new Bitmap(new MemoryStream(ms.ToArray()));
                             ms.Close();
                             return bmp;
                         }
@@ -443,14 +452,16 @@ namespace LanlaZa
             try
             {
 
+                PaddleConfig.Defaults.UseMkldnn = useMkldnn;
+                PaddleConfig.Defaults.CpuMathThreadCount = cpuMathThreadCount;
+                PaddleConfig.Defaults.UseGpu = useGpu;
+                PaddleOcrAll old = all;
                 all = new PaddleOcrAll(GetModel(modelType))
                 {
                     AllowRotateDetection = allowRotateDetection,//允许识别有角度的文字
                     Enable180Classification = enable180Classification,//允许识别旋转角度大于90度的文字
                 };
-                PaddleConfig.Defaults.UseMkldnn = useMkldnn;
-                PaddleConfig.Defaults.CpuMathThreadCount = cpuMathThreadCount;
-                PaddleConfig.Defaults.UseGpu = useGpu;
+                old?.Dispose();
                 all.Detector.MaxSize = maxSize;
 
                 Initializationed = true;
@@ -504,18 +515,31 @@ namespace LanlaZa
             {
                 //Base64图片转为 Mat 对象
                 Bitmap bit = Base64StringToImage(image); //自定义
+                if (bit is null)
+                {
+                    return ApiResponse.BuildFaildResponse(-1, null, "图片数据异常！");
+                }
                 src = BitmapConverter.ToMat(bit); //第三方函数
+                bit.Dispose();
+            }
+            if (src.Empty()) //如果图片数据为空
+            {
+                src.Dispose();
+                return ApiResponse.BuildFaildResponse(-1, null, "图片数据为空！请检查图片数据");
             }
             if (IsAddWhiteEdge)
             {
                 //添加白色边框
+                Mat old = src;
                 src = MatUtils.AddWhiteEdge(src);
+                old.Dispose();
             }
             var startTime = DateTime.Now;
 
             var results = all.Run(src);
 
             var endTime = DateTime.Now;
+            src.Dispose();
 
             List<OcrResult> value = new List<OcrResult>();
             foreach (PaddleOcrResultRegion region in results.Regions)
@@ -607,8 +631,7 @@ namespace LanlaZa
             {
                 byte[] arr = Convert.FromBase64String(strbase64);
                 MemoryStream ms = new MemoryStream(arr);
-                Bitmap bmp = new Bitmap(ms);
-                ms.Close();
+                Bitmap bmp = new Bitmap(ms); //流在Bitmap存在期间保持打开
                 return bmp;
             }
             catch (Exception)

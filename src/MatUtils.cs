@@ -20,7 +20,7 @@ namespace LanlaZa
             Mat dst = new Mat(whiteBackdropHeight, whiteBackdropWidth, src.Type(),
                 new Scalar(255, 255, 255)); //底板
 
-            Mat srcMask =
+            using Mat srcMask =
                 new Mat(dst.Height, dst.Width, MatType.CV_8UC1, Scalar.Black); //原图的大小的蒙版（和白色底板一样大小） 
             srcMask.Rectangle(new Rect(borderWidth, borderWidth, src.Width, src.Height), Scalar.White, -1,
                 LineTypes.Link8, 0); //再蒙版上画一个与原图同样大小白色的矩形
@@ -28,7 +28,7 @@ namespace LanlaZa
             //拷贝图像数据
             //把原图复刻到dst中。
             Rect rect = new Rect(borderWidth, borderWidth, src.Width, src.Height);
-            var tmp = new Mat(dst, rect);
+            using var tmp = new Mat(dst, rect);
             src.CopyTo(tmp);
             return dst;
         }

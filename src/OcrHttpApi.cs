@@ -16,6 +16,8 @@ namespace LanlaZa
     {
         static bool ChannelIsRuning = false;
 
+        static readonly object ChannelLock = new object();
+
         Channel<ChannelReaderModel> channel;
 
         protected override void OnGet(ITcpClientBase client, HttpContextEventArgs e)
@@ -36,9 +38,12 @@ namespace LanlaZa
 
         protected override Task OnPostAsync(ITcpClientBase client, HttpContextEventArgs e)
         {
-            if (!ChannelIsRuning)
+            lock (ChannelLock)
             {
-                ChannelTaskAsync();
+                if (!ChannelIsRuning)
+                {
+                    ChannelTaskAsync();
+                }
             }
             OcrResqustBody ocrResqustBody = JsonUtil.JsonToObject<OcrResqustBody>(e.Context.Request.GetBody());
             if (ocrResqustBody is null || ocrResqustBody.image is null)

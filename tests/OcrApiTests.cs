@@ -1,5 +1,6 @@
 using Sdcb.PaddleOCR.Models;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Xunit;
@@ -49,6 +50,19 @@ namespace LanlaZa.Tests
         }
 
         [Fact]
+        public void InitializationLoadsTheEngineWithTheThreadCountAsked()
+        {
+            Assert.True(IxdeLixOfflineOcrApi.Initialization(cpuMathThreadCount: 1));
+            var oneThread = Process.GetCurrentProcess().Threads.Count;
+
+            Assert.True(IxdeLixOfflineOcrApi.Initialization(cpuMathThreadCount: 8));
+
+            // each of the three models runs on its own pool of threads
+            Assert.InRange(Process.GetCurrentProcess().Threads.Count - oneThread, 15, 30);
+            Assert.True(IxdeLixOfflineOcrApi.Initialization());
+        }
+
+        [Fact]
         public void MaxSizeReadsBackAndRejectsZero()
         {
             TestImages.EnsureEngine();
@@ -86,6 +100,10 @@ namespace LanlaZa.Tests
             Assert.Equal(200, response.state);
             Assert.Matches(@"^OK:UseTime:[\d.]+ms$", response.msg);
             Assert.Equal(TestImages.Words, Assert.Single(response.result).text);
+            Assert.Equal("图片数据异常！", api.OCR("%%%").msg);
+            var notAnImage = Path.GetTempFileName();
+            File.WriteAllText(notAnImage, "not an image");
+            Assert.Equal("图片数据为空！请检查图片数据", api.OCR(notAnImage).msg);
             Assert.Equal(AppDomain.CurrentDomain.BaseDirectory, await api.TestFunction1("x"));
             Assert.Equal("TestFunction2 Ok:x", api.TestFunction2("x"));
             Assert.Equal("TestFunction3 Ok:default str", api.TestFunction3());

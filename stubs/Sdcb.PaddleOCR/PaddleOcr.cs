@@ -130,24 +130,21 @@ namespace Sdcb.PaddleOCR
         public PaddleOcrResultRegion[] Regions { get; set; }
     }
 
-    public class PaddleOcrAll
+    public class PaddleOcrAll : IDisposable
     {
-        private readonly string[] files;
+        private readonly RapidOcr engine = new RapidOcr();
 
-        private RapidOcr engine;
-
-        private int threadCount;
-
+        /// <summary>
+        /// Loads the models with PaddleConfig.Defaults as they are now
+        /// </summary>
         public PaddleOcrAll(FullOcrModel model)
         {
-            files = new[]
-            {
+            engine.InitModels(
                 LocalModelFiles.ModelInDirectory(model.DetectionModel.Directory),
                 LocalModelFiles.ModelInDirectory(model.ClassificationModel.Directory),
                 LocalModelFiles.ModelInDirectory(model.RecognizationModel.Directory),
-                LocalModelFiles.FilePath(model.RecognizationModel.KeysPath)
-            };
-            Load();
+                LocalModelFiles.FilePath(model.RecognizationModel.KeysPath),
+                PaddleConfig.Defaults.CpuMathThreadCount);
         }
 
         public PaddleOcrDetector Detector { get; } = new PaddleOcrDetector();
@@ -159,23 +156,10 @@ namespace Sdcb.PaddleOCR
 
         public bool Enable180Classification { get; set; }
 
-        private void Load()
-        {
-            threadCount = PaddleConfig.Defaults.CpuMathThreadCount;
-            var engine = new RapidOcr();
-            engine.InitModels(files[0], files[1], files[2], files[3], threadCount);
-            this.engine?.Dispose();
-            this.engine = engine;
-        }
-
         public PaddleOcrResult Run(Mat src)
         {
-            lock (files)
+            lock (engine)
             {
-                if (threadCount != PaddleConfig.Defaults.CpuMathThreadCount)
-                {
-                    Load();
-                }
                 using var bitmap = SKBitmap.Decode(src.ImEncode(".png"));
                 var options = RapidOcrOptions.Default with { ImgResize = Detector.MaxSize, DoAngle = Enable180Classification };
                 // RapidOcr sorts the lines from the top down; the regions come as a contour search finds them,
@@ -191,6 +175,11 @@ namespace Sdcb.PaddleOCR
                     }).ToArray()
                 };
             }
+        }
+
+        public void Dispose()
+        {
+            engine.Dispose();
         }
 
         private RotatedRect ToRotatedRect(Point2f[] points)
