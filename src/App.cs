@@ -11,21 +11,20 @@ namespace LanlaZa
         public static void Main(string[] args)
         {
             var name = typeof(App).Assembly.GetName().Name;
-            Process[] array = Process.GetProcesses();
-            foreach (Process process in array)
+            foreach (Process process in Process.GetProcesses())
             {
                 if (process.ProcessName.Equals(name) && process.Id != Process.GetCurrentProcess().Id)
                 {
                     process.Kill();
                 }
             }
-            int num = OcrHttpApi.RunServer();
-            if (num < 0)
+            int port = OcrHttpApi.RunServer();
+            if (port < 0)
             {
                 Console.WriteLine("@Error:Ocr服务器启动失败！");
                 return;
             }
-            Console.WriteLine($"@ServerPort:{num}@");
+            Console.WriteLine($"@ServerPort:{port}@");
             if (!IxdeLixOfflineOcrApi.Initialization())
             {
                 Console.WriteLine("@Error:Ocr服务初始化失败！");
