@@ -343,17 +343,17 @@ namespace LanlaZa
                 return null;
             }
 
-            List<Point2f> list = new List<Point2f>();
-            List<Point2f> list2 = point2Fs.OrderBy((Point2f p) => p.X).ToList();
-            Point2f point2f = ((!(list2[0].Y < list2[1].Y)) ? list2[1] : list2[0]);
-            Point2f point2f2 = (point2f.Equals(list2[0]) ? list2[1] : list2[0]);
-            Point2f point2f3 = ((!(list2[2].Y < list2[3].Y)) ? list2[3] : list2[2]);
-            Point2f item = (point2f3.Equals(list2[2]) ? list2[3] : list2[2]);
-            list.Add(point2f);
-            list.Add(point2f3);
-            list.Add(item);
-            list.Add(point2f2);
-            return list;
+            List<Point2f> corners = new List<Point2f>();
+            List<Point2f> sortedByX = point2Fs.OrderBy(p => p.X).ToList();
+            Point2f leftTop = (sortedByX[0].Y < sortedByX[1].Y) ? sortedByX[0] : sortedByX[1];
+            Point2f leftBottom = leftTop.Equals(sortedByX[0]) ? sortedByX[1] : sortedByX[0];
+            Point2f rightTop = (sortedByX[2].Y < sortedByX[3].Y) ? sortedByX[2] : sortedByX[3];
+            Point2f rightBottom = rightTop.Equals(sortedByX[2]) ? sortedByX[3] : sortedByX[2];
+            corners.Add(leftTop);
+            corners.Add(rightTop);
+            corners.Add(rightBottom);
+            corners.Add(leftBottom);
+            return corners;
         }
     }
     /// <summary>
@@ -647,17 +647,17 @@ namespace LanlaZa
                 return null;
             }
 
-            List<Point2f> list = new List<Point2f>();
-            List<Point2f> list2 = point2Fs.OrderBy(p => p.X).ToList();
-            Point2f point2f = ((list2[0].Y < list2[1].Y) ? list2[0] : list2[1]);
-            Point2f point2f2 = ((!point2f.Equals(list2[0])) ? list2[0] : list2[1]);
-            Point2f point2f3 = ((list2[2].Y < list2[3].Y) ? list2[2] : list2[3]);
-            Point2f item = ((!point2f3.Equals(list2[2])) ? list2[2] : list2[3]);
-            list.Add(point2f);
-            list.Add(point2f3);
-            list.Add(item);
-            list.Add(point2f2);
-            return list;
+            List<Point2f> corners = new List<Point2f>();
+            List<Point2f> sortedByX = point2Fs.OrderBy(p => p.X).ToList();
+            Point2f leftTop = (sortedByX[0].Y < sortedByX[1].Y) ? sortedByX[0] : sortedByX[1];
+            Point2f leftBottom = leftTop.Equals(sortedByX[0]) ? sortedByX[1] : sortedByX[0];
+            Point2f rightTop = (sortedByX[2].Y < sortedByX[3].Y) ? sortedByX[2] : sortedByX[3];
+            Point2f rightBottom = rightTop.Equals(sortedByX[2]) ? sortedByX[3] : sortedByX[2];
+            corners.Add(leftTop);
+            corners.Add(rightTop);
+            corners.Add(rightBottom);
+            corners.Add(leftBottom);
+            return corners;
         }
     }
 
