@@ -6,12 +6,12 @@ namespace LanlaZa
     {
         public HttpContextEventArgs httpContextEventArgs { get; set; }
 
-        public OcrResqustBody ocrResqustBody { get; set; }
+        public OcrRequestBody ocrRequestBody { get; set; }
 
-        public ChannelReaderModel(HttpContextEventArgs httpContextEventArgs, OcrResqustBody ocrResqustBody)
+        public ChannelReaderModel(HttpContextEventArgs httpContextEventArgs, OcrRequestBody ocrRequestBody)
         {
             this.httpContextEventArgs = httpContextEventArgs;
-            this.ocrResqustBody = ocrResqustBody;
+            this.ocrRequestBody = ocrRequestBody;
         }
     }
 }

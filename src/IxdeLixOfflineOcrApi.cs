@@ -71,7 +71,7 @@ namespace LanlaZa
             }
         }
 
-        private static string GetLableModelPathByEnum(ModelTypeEnum typeEnum)
+        private static string GetLabelModelPathByEnum(ModelTypeEnum typeEnum)
         {
             switch (typeEnum)
             {
@@ -92,7 +92,7 @@ namespace LanlaZa
             string detDir = GetDetModelPathByEnum(modelType);
             string clsDir = GetClsModelPathByEnum(modelType);
             string recDir = GetRecModelPathByEnum(modelType);
-            string keysPath = GetLableModelPathByEnum(modelType);
+            string keysPath = GetLabelModelPathByEnum(modelType);
 
             //创建模型
             var detectionModel = DetectionModel.FromDirectory(detDir);
@@ -402,7 +402,7 @@ namespace LanlaZa
                     return "";
             }
         }
-        private string GetLableModelPathByEnum(ModelTypeEnum typeEnum)
+        private string GetLabelModelPathByEnum(ModelTypeEnum typeEnum)
         {
             switch (typeEnum)
             {
@@ -422,7 +422,7 @@ namespace LanlaZa
             string detDir = GetDetModelPathByEnum(modelType);
             string clsDir = GetClsModelPathByEnum(modelType);
             string recDir = GetRecModelPathByEnum(modelType);
-            string keysPath = GetLableModelPathByEnum(modelType);
+            string keysPath = GetLabelModelPathByEnum(modelType);
 
             //创建模型
             var detectionModel = DetectionModel.FromDirectory(detDir);

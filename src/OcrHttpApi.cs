@@ -14,7 +14,7 @@ namespace LanlaZa
 {
     public class OcrHttpApi : HttpPluginBase
     {
-        static bool ChannelIsRuning = false;
+        static bool ChannelIsRunning = false;
 
         static readonly object ChannelLock = new object();
 
@@ -25,7 +25,7 @@ namespace LanlaZa
             if (e.Context.Request.RelativeURL.Contains("close"))
             {
                 e.Context.Response.FromJson(JsonUtil.ObjectToJson(ApiResponse.BuildSuccessResponse(200, null, "Success"))).Answer();
-                ExitAppliction();
+                ExitApplication();
                 // 做一些退出操作
             }
             else
@@ -40,33 +40,33 @@ namespace LanlaZa
         {
             lock (ChannelLock)
             {
-                if (!ChannelIsRuning)
+                if (!ChannelIsRunning)
                 {
                     ChannelTaskAsync();
                 }
             }
-            OcrResqustBody ocrResqustBody = JsonUtil.JsonToObject<OcrResqustBody>(e.Context.Request.GetBody());
-            if (ocrResqustBody is null || ocrResqustBody.image is null)
+            OcrRequestBody ocrRequestBody = JsonUtil.JsonToObject<OcrRequestBody>(e.Context.Request.GetBody());
+            if (ocrRequestBody is null || ocrRequestBody.image is null)
             {
                 e.Context.Response.FromJson(JsonUtil.ObjectToJson(ApiResponse.BuildFaildResponse(-1, null, "啥也不是！"))).Answer();
                 return Task.CompletedTask;
             }
-            if (ocrResqustBody.image.Contains("data:image"))
+            if (ocrRequestBody.image.Contains("data:image"))
             {
-                int index = ocrResqustBody.image.IndexOf(',');
-                ocrResqustBody.image = ocrResqustBody.image.Substring(index+1);
+                int index = ocrRequestBody.image.IndexOf(',');
+                ocrRequestBody.image = ocrRequestBody.image.Substring(index+1);
             }
             if (!IxdeLixOfflineOcrApi.Initializationed)
             {
                 e.Context.Response.FromJson(JsonUtil.ObjectToJson(ApiResponse.BuildFaildResponse(-1, null, "引擎没初始化！"))).Answer();
                 return Task.CompletedTask;
             }
-            channel.Writer.WriteAsync(new ChannelReaderModel(e, ocrResqustBody));
+            channel.Writer.WriteAsync(new ChannelReaderModel(e, ocrRequestBody));
             return base.OnPostAsync(client, e);
 
         }
 
-        private void ExitAppliction()
+        private void ExitApplication()
         {
             App.ExitFlag = true;
         }
@@ -108,15 +108,15 @@ namespace LanlaZa
         public void ChannelTaskAsync()
         {
             channel = System.Threading.Channels.Channel.CreateUnbounded<ChannelReaderModel>();
-            ChannelIsRuning = true;
+            ChannelIsRunning = true;
             _ = Task.Run(async () =>
              {
                  while (await channel.Reader.WaitToReadAsync())
                  {
                      while (channel.Reader.TryRead(out var channelReaderModel))
                      {
-                         var requestBode = channelReaderModel.ocrResqustBody;
-                         var response = IxdeLixOfflineOcrApi.OCR(requestBode.image, requestBode.addWhiteEdge);
+                         var requestBody = channelReaderModel.ocrRequestBody;
+                         var response = IxdeLixOfflineOcrApi.OCR(requestBody.image, requestBody.addWhiteEdge);
                          response.result?.Reverse();
                          string jsonStr = JsonUtil.ObjectToJson(response);
                          channelReaderModel.httpContextEventArgs.Context.Response.FromText(jsonStr).Answer();
@@ -127,7 +127,7 @@ namespace LanlaZa
              });
         }
     }
-    public class OcrResqustBody
+    public class OcrRequestBody
     {
         /// <summary>
         /// base64或文件路径
