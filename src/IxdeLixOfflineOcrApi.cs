@@ -236,7 +236,7 @@ namespace LanlaZa
             return new ApiResponse()
             {
                 state = 200,
-                msg = $"OK",
+                msg = "OK",
                 useTime = useTime,
                 result = value
             };

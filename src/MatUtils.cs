@@ -52,9 +52,8 @@ namespace LanlaZa
             var width = 600;
             float scale = (float)width / mat.Width;
 
-            var w= width;
             var h= (int)(scale * mat.Height);
-            Cv2.ResizeWindow(name, w,h);
+            Cv2.ResizeWindow(name, width,h);
 
         }
         /// <summary>
